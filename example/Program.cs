@@ -32,7 +32,7 @@ unsafe class Program
 		if (layouter == null)
 		{
 			Console.WriteLine("these settings select no layouter");
-			return 1;
+			return 0;
 		}
 		Print(layouter, "");
 		return 0;
