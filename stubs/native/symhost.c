@@ -114,12 +114,11 @@ void adh(void *t, int pos, void *element)
 /* Copies a symbol entry's payload. */
 void aap(void *to, void *from) { memcpy(to, from, SYMBOL_PAYLOAD); }
 
-/* Gives a shared string buffer its own copy of at least the given length. */
+/* Gives a shared string buffer its own copy of the given length, which EnsureStringCapacity keeps
+ * at or above the data length. */
 void aam(uint16_t **s, int n)
 {
 	header *old = head(s);
-	if (n < old->length)
-		n = old->length;
 	header *h = malloc(sizeof(header) + ((size_t)n + 1) * 2);
 	h->manager = 0;
 	h->length = old->length;
