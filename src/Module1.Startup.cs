@@ -5,25 +5,25 @@ using System.Runtime.InteropServices;
 internal unsafe partial class Module1
 {
 	[FixedAddressValueType]
-	internal static bool gg;
+	internal static bool perProcessInitialized;
 
 	[FixedAddressValueType]
-	internal static bool gi;
+	internal static bool nativeInitialized;
 
 	[FixedAddressValueType]
-	internal static int gj;
+	internal static int domainCount;
 
 	[FixedAddressValueType]
-	internal static bool gm;
+	internal static bool ownsNativeStartup;
 
 	[FixedAddressValueType]
-	internal static uint gs;
+	internal static uint __exit_list_size;
 
 	[FixedAddressValueType]
-	internal static void** gt;
+	internal static void** __onexitbegin_m;
 
 	[FixedAddressValueType]
-	internal static void** gu;
+	internal static void** __onexitend_m;
 
 	[FixedAddressValueType]
 	internal static uint __native_dllmain_reason = uint.MaxValue;
@@ -55,7 +55,7 @@ internal unsafe partial class Module1
 	/// Runs the initialization stages in order. Each stage first names itself on the handle, so a
 	/// failure reports the stage it happened in, and its state stays Started.
 	/// </summary>
-	internal static void qp(m.LanguageSupport* languageSupport)
+	internal static void InitializeModule(m.LanguageSupport* languageSupport)
 	{
 		ResetAppDomainInitialized();
 		ResetExitCallbackRan();
@@ -92,24 +92,24 @@ internal unsafe partial class Module1
 	/// The default domain's part: the process is marked initialized, and the native startup is
 	/// marked done by this module, which then owns it, so that ExitCallback runs _cexit.
 	/// </summary>
-	internal static void qb()
+	internal static void InitializeProcess()
 	{
-		if (py())
+		if (NeedsPerProcessInitialization())
 		{
-			gg = true;
+			perProcessInitialized = true;
 		}
-		if (pz())
+		if (NeedsNativeInitialization())
 		{
 			__native_startup_state = __enative_startup_state.__initialized;
-			gm = true;
-			gi = true;
+			ownsNativeStartup = true;
+			nativeInitialized = true;
 		}
 	}
 
 	/// <summary>
 	/// The process-level uninitialization that the last domain to unload runs.
 	/// </summary>
-	internal static void qs()
+	internal static void UninitializeProcess()
 	{
 		ExitCallback(null);
 	}
@@ -118,7 +118,7 @@ internal unsafe partial class Module1
 	/// The module keeps per-process state: the process exit list and its stage.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool py()
+	internal static bool NeedsPerProcessInitialization()
 	{
 		return true;
 	}
@@ -127,13 +127,13 @@ internal unsafe partial class Module1
 	/// The module holds native code, the host's runtime library, whose startup it runs.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool pz()
+	internal static bool NeedsNativeInitialization()
 	{
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool re()
+	internal static bool IsLockInitialized()
 	{
 		fixed (m.ac* slot = &lockSlot)
 		{
@@ -141,7 +141,7 @@ internal unsafe partial class Module1
 		}
 	}
 
-	internal static void rd()
+	internal static void InitializeLock()
 	{
 		fixed (m.ac* slot = &lockSlot)
 		{
@@ -153,7 +153,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Registered for the app domain's exit: the domain's stage is undone.
 	/// </summary>
-	internal static void rg()
+	internal static void ResetAppDomainStage()
 	{
 		ResetModuleStartupState();
 		ResetInitialized();
@@ -162,7 +162,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Registered for the process exit: the process and native stages are undone.
 	/// </summary>
-	internal static void sj()
+	internal static void ResetProcessStages()
 	{
 		ResetProcessStartupState();
 		ResetNativeStartupState();
@@ -170,7 +170,7 @@ internal unsafe partial class Module1
 
 	internal static void _atexit_m(delegate* <void> fn)
 	{
-		AppendExit(ref gt, ref gu, ref gs, fn);
+		AppendExit(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size, fn);
 	}
 
 	internal static void _atexit_m_appdomain(delegate* <void> fn)
@@ -180,7 +180,7 @@ internal unsafe partial class Module1
 
 	internal static void _exit_callback()
 	{
-		RunExit(ref gt, ref gu);
+		RunExit(ref __onexitbegin_m, ref __onexitend_m);
 	}
 
 	internal static void _app_exit_callback()

@@ -500,7 +500,7 @@ internal unsafe partial class Module1
 	{
 		// Initialization is needed if either stage is flagged as required but has not yet run. The
 		// second stage also needs the native startup state to be 0.
-		return (py() && !gg) || (pz() && !gi && (int)__native_startup_state == 0);
+		return (NeedsPerProcessInitialization() && !perProcessInitialized) || (NeedsNativeInitialization() && !nativeInitialized && (int)__native_startup_state == 0);
 	}
 
 	internal static void ResetAppDomainInitialized()
@@ -541,7 +541,7 @@ internal unsafe partial class Module1
 	internal static void InitializeDefaultAppDomain(m.LanguageSupport* languageSupport)
 	{
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		qb();
+		InitializeProcess();
 	}
 
 	[DebuggerStepThrough]
@@ -559,16 +559,16 @@ internal unsafe partial class Module1
 	internal static int ExitCallback(void* cookie)
 	{
 		_exit_callback();
-		gg = false;
-		// The C runtime exit runs only when gm is set, and the native startup state is reset so
-		// that a later load starts again.
-		if (gm)
+		perProcessInitialized = false;
+		// The C runtime exit runs only when ownsNativeStartup is set, and the native startup state is
+		// reset so that a later load starts again.
+		if (ownsNativeStartup)
 		{
 			_cexit();
 			__native_startup_state = (__enative_startup_state)0;
-			gm = false;
+			ownsNativeStartup = false;
 		}
-		gi = false;
+		nativeInitialized = false;
 		return 0;
 	}
 
@@ -580,12 +580,13 @@ internal unsafe partial class Module1
 		// raised twice.
 		if (appDomainInitialized != 0 && Interlocked.Exchange(ref exitCallbackRan, 1) == 0)
 		{
-			// Only the last domain to unload, when the counter reaches zero, calls qs.
-			bool flag = Interlocked.Decrement(ref gj) == 0;
+			// Only the last domain to unload, when the counter reaches zero, calls
+			// UninitializeProcess.
+			bool flag = Interlocked.Decrement(ref domainCount) == 0;
 			_app_exit_callback();
 			if (flag)
 			{
-				qs();
+				UninitializeProcess();
 			}
 		}
 	}
@@ -596,12 +597,13 @@ internal unsafe partial class Module1
 	{
 		try
 		{
-			// Same rule as DomainUnload: the counter is undone, and only the last user calls qs.
-			bool flag = Interlocked.Decrement(ref gj) == 0;
+			// Same rule as DomainUnload: the counter is undone, and only the last user calls
+			// UninitializeProcess.
+			bool flag = Interlocked.Decrement(ref domainCount) == 0;
 			RunAppExitCallback();
 			if (flag)
 			{
-				qs();
+				UninitializeProcess();
 			}
 		}
 		catch (Exception ex)
@@ -628,10 +630,10 @@ internal unsafe partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref gj);
+				Interlocked.Increment(ref domainCount);
 				flag = true;
 			}
-			qp(languageSupport);
+			InitializeModule(languageSupport);
 		}
 		catch (Exception ex)
 		{
@@ -695,18 +697,18 @@ internal unsafe partial class Module1
 
 	internal static void RegisterAppDomainExit()
 	{
-		_atexit_m_appdomain((delegate* <void>)(&rg));
+		_atexit_m_appdomain((delegate* <void>)(&ResetAppDomainStage));
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool EnsureInitialized()
 	{
-		if (!re())
+		if (!IsLockInitialized())
 		{
-			rd();
+			InitializeLock();
 		}
-		return re();
+		return IsLockInitialized();
 	}
 
 	[DebuggerStepThrough]
@@ -719,9 +721,9 @@ internal unsafe partial class Module1
 			// list pointer is kept encoded; the begin and end pointers start equal, meaning the
 			// list is empty.
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			gt = (void**)_encode_pointer(intPtr.ToPointer());
-			gu = gt;
-			gs = 32u;
+			__onexitbegin_m = (void**)_encode_pointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -775,7 +777,7 @@ internal unsafe partial class Module1
 
 	internal static void RegisterProcessExit()
 	{
-		_atexit_m((delegate* <void>)(&sj));
+		_atexit_m((delegate* <void>)(&ResetProcessStages));
 	}
 
 	internal static void delete(void* pointer, void* place)

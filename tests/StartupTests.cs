@@ -38,7 +38,7 @@ public unsafe class StartupTests
 
 	static void StartAndRegister()
 	{
-		Shared.Add("count=" + Module1.gj + " initialized=" + Module1.appDomainInitialized + " lists=" + (Module1.gt != null && Module1.__onexitbegin_app_domain != null));
+		Shared.Add("count=" + Module1.domainCount + " initialized=" + Module1.appDomainInitialized + " lists=" + (Module1.__onexitbegin_m != null && Module1.__onexitbegin_app_domain != null));
 		Module1._atexit_m_appdomain(&First);
 		Module1._atexit_m_appdomain(&Second);
 		Module1._atexit_m(&Process);
@@ -60,7 +60,7 @@ public unsafe class StartupTests
 		Module1._atexit_m(&Process);
 		Module1.DomainUnload(null, EventArgs.Empty);
 		Module1.DomainUnload(null, EventArgs.Empty);
-		Shared.Add("flags=" + Module1.gg + Module1.gi + Module1.gm + " count=" + Module1.gj + " native=" + Module1.__native_startup_state + " initialized=" + Module1.initialized);
+		Shared.Add("flags=" + Module1.perProcessInitialized + Module1.nativeInitialized + Module1.ownsNativeStartup + " count=" + Module1.domainCount + " native=" + Module1.__native_startup_state + " initialized=" + Module1.initialized);
 	}
 
 	[Fact]
@@ -94,7 +94,7 @@ public unsafe class StartupTests
 			Shared.Add(e.InnerExceptions[0].Message + " " + (e.InnerExceptions[1] == failure));
 		}
 		Module1.DestroyLanguageSupport(&languageSupport);
-		Shared.Add("count=" + Module1.gj);
+		Shared.Add("count=" + Module1.domainCount);
 	}
 
 	[Fact]
