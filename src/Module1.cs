@@ -65,32 +65,32 @@ internal unsafe partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void Sleep(uint p0);
 
-	public static void abs(string p0, Exception p1)
+	public static void ThrowModuleLoadException(string message, Exception innerException)
 	{
-		throw new Exception(p0, p1);
+		throw new Exception(message, innerException);
 	}
 
 	[DllImport("symhost", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void abs([MarshalAs(UnmanagedType.LPStr)] string p0);
+	public static extern void ThrowModuleLoadException([MarshalAs(UnmanagedType.LPStr)] string p0);
 
 	[DllImport("symhost", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void abt();
 
-	public static void abu(Exception p0, Exception p1)
+	public static void ThrowCleanupException(Exception loadException, Exception cleanupException)
 	{
 		// The cleanup failure is passed on together with the original load failure.
-		throw new AggregateException(p1, p0);
+		throw new AggregateException(cleanupException, loadException);
 	}
 
-	public static void abv(EventHandler p0)
+	public static void SubscribeToUnload(EventHandler handler)
 	{
 		// The default domain never unloads, so the handler also runs at process exit.
-		AppDomain.CurrentDomain.DomainUnload += p0;
-		AppDomain.CurrentDomain.ProcessExit += p0;
+		AppDomain.CurrentDomain.DomainUnload += handler;
+		AppDomain.CurrentDomain.ProcessExit += handler;
 	}
 
 	[DllImport("symhost", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -476,7 +476,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Throws the exception that a failure code stands for.
 	/// </summary>
-	internal static void sg(int hr)
+	internal static void ThrowForHResult(int hr)
 	{
 		Marshal.ThrowExceptionForHR(hr);
 	}
@@ -548,7 +548,7 @@ internal unsafe partial class Module1
 	internal static void RegisterUnloadEvents(m.LanguageSupport* languageSupport)
 	{
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
-		abv(DomainUnload);
+		SubscribeToUnload(DomainUnload);
 	}
 
 	internal static void RunAppExitCallback()
@@ -609,7 +609,7 @@ internal unsafe partial class Module1
 		catch (Exception ex)
 		{
 			// A failure during cleanup is passed on together with the original load exception.
-			abu(innerException, ex);
+			ThrowCleanupException(innerException, ex);
 		}
 	}
 
@@ -643,7 +643,7 @@ internal unsafe partial class Module1
 			}
 			// The failure is reported with the last message set on the handle, which names the
 			// stage that failed.
-			abs(GetHandleMessage((q*)languageSupport), ex);
+			ThrowModuleLoadException(GetHandleMessage((q*)languageSupport), ex);
 		}
 	}
 
@@ -1882,7 +1882,7 @@ internal unsafe partial class Module1
 
 	internal static void ThrowOutOfMemory()
 	{
-		sg(-2147024882);
+		ThrowForHResult(-2147024882);
 	}
 
 	/// <summary>

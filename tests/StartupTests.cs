@@ -78,7 +78,7 @@ public unsafe class StartupTests
 		Exception failure = new InvalidOperationException("stage");
 		try
 		{
-			Module1.abs(Module1.GetHandleMessage((q*)&languageSupport), failure);
+			Module1.ThrowModuleLoadException(Module1.GetHandleMessage((q*)&languageSupport), failure);
 		}
 		catch (Exception e)
 		{
