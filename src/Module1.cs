@@ -1,12 +1,8 @@
 using System;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
-using System.Reflection;
-using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
-using System.Runtime.Versioning;
 using System.Security;
 using System.Threading;
 
@@ -500,7 +496,7 @@ internal unsafe partial class Module1
 	{
 		// Initialization is needed if either stage is flagged as required but has not yet run. The
 		// second stage also needs the native startup state to be 0.
-		return (NeedsPerProcessInitialization() && !perProcessInitialized) || (NeedsNativeInitialization() && !nativeInitialized && (int)__native_startup_state == 0);
+		return (NeedsPerProcessInitialization() && !perProcessInitialized) || (NeedsNativeInitialization() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
 	}
 
 	internal static void ResetAppDomainInitialized()
@@ -520,22 +516,22 @@ internal unsafe partial class Module1
 
 	internal static void ResetVtableStartupState()
 	{
-		vtableStartupState = (m.Progress.State)0;
+		vtableStartupState = m.Progress.State.NotStarted;
 	}
 
 	internal static void ResetNativeStartupState()
 	{
-		nativeStartupState = (m.Progress.State)0;
+		nativeStartupState = m.Progress.State.NotStarted;
 	}
 
 	internal static void ResetModuleStartupState()
 	{
-		moduleStartupState = (m.Progress.State)0;
+		moduleStartupState = m.Progress.State.NotStarted;
 	}
 
 	internal static void ResetProcessStartupState()
 	{
-		processStartupState = (m.Progress.State)0;
+		processStartupState = m.Progress.State.NotStarted;
 	}
 
 	internal static void InitializeDefaultAppDomain(m.LanguageSupport* languageSupport)
@@ -565,7 +561,7 @@ internal unsafe partial class Module1
 		if (ownsNativeStartup)
 		{
 			_cexit();
-			__native_startup_state = (__enative_startup_state)0;
+			__native_startup_state = __enative_startup_state.__uninitialized;
 			ownsNativeStartup = false;
 		}
 		nativeInitialized = false;
@@ -697,7 +693,7 @@ internal unsafe partial class Module1
 
 	internal static void RegisterAppDomainExit()
 	{
-		_atexit_m_appdomain((delegate* <void>)(&ResetAppDomainStage));
+		_atexit_m_appdomain(&ResetAppDomainStage);
 	}
 
 	[DebuggerStepThrough]
@@ -747,9 +743,9 @@ internal unsafe partial class Module1
 	[DebuggerStepThrough]
 	internal static ValueType GetHandleFromSlot(m.ac* slot)
 	{
-		uint num = *(uint*)slot;
+		uint handle = *(uint*)slot;
 		// A zero slot yields null rather than an invalid handle.
-		return (num != 0) ? ((ValueType)GCHandle.FromIntPtr(new IntPtr(num))) : ((ValueType)null);
+		return handle != 0 ? GCHandle.FromIntPtr(new IntPtr(handle)) : null;
 	}
 
 	[DebuggerStepThrough]
@@ -777,7 +773,7 @@ internal unsafe partial class Module1
 
 	internal static void RegisterProcessExit()
 	{
-		_atexit_m((delegate* <void>)(&ResetProcessStages));
+		_atexit_m(&ResetProcessStages);
 	}
 
 	internal static void delete(void* pointer, void* place)
@@ -1081,7 +1077,6 @@ internal unsafe partial class Module1
 		// the alternate layouter for every style.
 		int placement = *((int*)layout + 13);
 		SSymAutoLayoutStyle.Style style = (SSymAutoLayoutStyle.Style)(*((int*)layout + 12));
-		bool flag = *((int*)layout + 8) == 0;
 		if (*((byte*)layout + 101) != 0)
 		{
 			return CreateAlternateLayouter(layout);
@@ -1121,7 +1116,7 @@ internal unsafe partial class Module1
 			return null;
 		}
 		// Receives true when int field 8 is non-zero.
-		layouter.i(!flag);
+		layouter.i(*((int*)layout + 8) != 0);
 		ps ps;
 		// An existing stage is reused and cast to ps without a type check. The cast throws if
 		// another stage type was installed.
@@ -1145,8 +1140,7 @@ internal unsafe partial class Module1
 		layouter.h(true);
 		if (layouter.aq() == null)
 		{
-			i6 value = new i6();
-			layouter.b((lf)value);
+			layouter.b((lf)new i6());
 		}
 		ot value2 = new ot();
 		value2.a(true);
@@ -1533,19 +1527,19 @@ internal unsafe partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsSymbolSet(dh* symbolRef)
 	{
-		return (*(int*)symbolRef != 0) ? true : false;
+		return *(int*)symbolRef != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsSymbolNull(dh* symbolRef, int @null)
 	{
-		return (*(int*)symbolRef == 0) ? true : false;
+		return *(int*)symbolRef == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsRefSet(dq* reference, int @null)
 	{
-		return (*(int*)reference != 0) ? true : false;
+		return *(int*)reference != 0;
 	}
 
 	/// <summary>
@@ -1589,19 +1583,19 @@ internal unsafe partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLinkableSet(dg* linkableRef)
 	{
-		return (*(int*)linkableRef != 0) ? true : false;
+		return *(int*)linkableRef != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLinkableNull(dg* linkableRef, int @null)
 	{
-		return (*(int*)linkableRef == 0) ? true : false;
+		return *(int*)linkableRef == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsEntrySet(dt* entry)
 	{
-		return (*(int*)entry != 0) ? true : false;
+		return *(int*)entry != 0;
 	}
 
 	[SpecialName]
@@ -1634,7 +1628,7 @@ internal unsafe partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsEntryNull(dx* entry, int @null)
 	{
-		return (*(int*)entry == 0) ? true : false;
+		return *(int*)entry == 0;
 	}
 
 	/// <summary>
