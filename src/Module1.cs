@@ -578,9 +578,9 @@ internal unsafe partial class Module1
 		{
 			// Only the last domain to unload, when the counter reaches zero, calls
 			// UninitializeProcess.
-			bool flag = Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 			_app_exit_callback();
-			if (flag)
+			if (lastDomain)
 			{
 				UninitializeProcess();
 			}
@@ -595,9 +595,9 @@ internal unsafe partial class Module1
 		{
 			// Same rule as DomainUnload: the counter is undone, and only the last user calls
 			// UninitializeProcess.
-			bool flag = Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 			RunAppExitCallback();
-			if (flag)
+			if (lastDomain)
 			{
 				UninitializeProcess();
 			}
@@ -615,7 +615,7 @@ internal unsafe partial class Module1
 	{
 		// The counter increment and the flag are set inside a finally block, so both happen
 		// together even under a thread abort. Cleanup runs only when the increment happened.
-		bool flag = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -627,13 +627,13 @@ internal unsafe partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref domainCount);
-				flag = true;
+				counted = true;
 			}
 			InitializeModule(languageSupport);
 		}
 		catch (Exception ex)
 		{
-			if (flag)
+			if (counted)
 			{
 				CleanupAfterFailedLoad(languageSupport, ex);
 			}
@@ -819,30 +819,30 @@ internal unsafe partial class Module1
 
 	internal static int GetRectMinX(SSymRect* rect)
 	{
-		int result = *(int*)rect;
-		int num = *(int*)((byte*)rect + 8);
-		return (result < num) ? result : num;
+		int left = *(int*)rect;
+		int right = *(int*)((byte*)rect + 8);
+		return (left < right) ? left : right;
 	}
 
 	internal static int GetRectMaxY(SSymRect* rect)
 	{
-		int result = *(int*)((byte*)rect + 12);
-		int num = *(int*)((byte*)rect + 4);
-		return (result > num) ? result : num;
+		int bottom = *(int*)((byte*)rect + 12);
+		int top = *(int*)((byte*)rect + 4);
+		return (bottom > top) ? bottom : top;
 	}
 
 	internal static int GetRectMaxX(SSymRect* rect)
 	{
-		int result = *(int*)rect;
-		int num = *(int*)((byte*)rect + 8);
-		return (result > num) ? result : num;
+		int left = *(int*)rect;
+		int right = *(int*)((byte*)rect + 8);
+		return (left > right) ? left : right;
 	}
 
 	internal static int GetRectMinY(SSymRect* rect)
 	{
-		int result = *(int*)((byte*)rect + 12);
-		int num = *(int*)((byte*)rect + 4);
-		return (result < num) ? result : num;
+		int bottom = *(int*)((byte*)rect + 12);
+		int top = *(int*)((byte*)rect + 4);
+		return (bottom < top) ? bottom : top;
 	}
 
 	internal static SSymLineStyle* InitLineStyle(SSymLineStyle* lineStyle, SSymLineStyle.LineStyle ls)
@@ -1200,31 +1200,31 @@ internal unsafe partial class Module1
 			orientation = -1;
 			break;
 		}
-		rk obj = new rk();
-		obj.d(3000.0);
-		obj.a(1);
-		((ll)obj).i(orientation);
+		rk layouter = new rk();
+		layouter.d(3000.0);
+		layouter.a(1);
+		((ll)layouter).i(orientation);
 		// A spacing of zero or less from the layout settings falls back to 6000.
 		int spacing = *((int*)layout + 20);
 		if (spacing > 0)
 		{
-			obj.c((double)spacing);
+			layouter.c((double)spacing);
 		}
 		else
 		{
-			obj.c(6000.0);
+			layouter.c(6000.0);
 		}
-		obj.b(3000.0);
-		obj.a(3000.0);
-		return obj;
+		layouter.b(3000.0);
+		layouter.a(3000.0);
+		return layouter;
 	}
 
 	internal static q2 CreateCircularLayouter(SSymYAutoLayout* layout)
 	{
-		q2 obj = new q2();
-		obj.a(3000);
-		obj.c(true);
-		return obj;
+		q2 layouter = new q2();
+		layouter.a(3000);
+		layouter.c(true);
+		return layouter;
 	}
 
 	/// <summary>
@@ -1320,28 +1320,28 @@ internal unsafe partial class Module1
 			orientation = -1;
 			break;
 		}
-		u obj = new u();
-		obj.d(3000.0);
+		u layouter = new u();
+		layouter.d(3000.0);
 		int spacing = *((int*)layout + 20);
 		if (spacing > 0)
 		{
-			obj.b((double)spacing);
+			layouter.b((double)spacing);
 		}
 		else
 		{
-			obj.b(6000.0);
+			layouter.b(6000.0);
 		}
-		obj.a(3000.0);
-		((ll)obj).i(orientation);
-		obj.ek(1);
-		obj.b(1);
+		layouter.a(3000.0);
+		((ll)layouter).i(orientation);
+		layouter.ek(1);
+		layouter.b(1);
 		if (*((int*)layout + 18) == 1)
 		{
-			obj.a(1);
+			layouter.a(1);
 		}
-		obj.c(true);
-		obj.e(true);
-		return obj;
+		layouter.c(true);
+		layouter.e(true);
+		return layouter;
 	}
 
 	internal static lr CreateOrganicLayouter(SSymYAutoLayout* layout)
@@ -1454,19 +1454,19 @@ internal unsafe partial class Module1
 		// Orientation goes to a kd stage, not to the layouter. A tree reduction stage with its own
 		// ah layouter is added for the b7.d data.
 		iw treeLayouter = new iw();
-		kd value = new kd();
-		value.a(orientation);
-		((ll)treeLayouter).c((lf)value);
-		SSymTreeReductionStageEx value2 = new SSymTreeReductionStageEx();
-		((ll)treeLayouter).e((lf)value2);
-		ah obj = new ah();
-		obj.d(1.0);
-		obj.e(true);
-		obj.a(2);
-		obj.g(2000);
-		obj.c(2000);
-		value2.a((m1)obj);
-		value2.a((object)b7.d);
+		kd orientationStage = new kd();
+		orientationStage.a(orientation);
+		((ll)treeLayouter).c((lf)orientationStage);
+		SSymTreeReductionStageEx reductionStage = new SSymTreeReductionStageEx();
+		((ll)treeLayouter).e((lf)reductionStage);
+		ah reductionLayouter = new ah();
+		reductionLayouter.d(1.0);
+		reductionLayouter.e(true);
+		reductionLayouter.a(2);
+		reductionLayouter.g(2000);
+		reductionLayouter.c(2000);
+		reductionStage.a((m1)reductionLayouter);
+		reductionStage.a((object)b7.d);
 		treeLayouter.b(0);
 		treeLayouter.a(1);
 		treeLayouter.a(true);
@@ -1646,7 +1646,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>
-	/// A null target is ignored. If the payload copy throws, the flag stays false and the finally
+	/// A null target is ignored. If the payload copy throws, copied stays false and the finally
 	/// block calls the placement delete, which does nothing.
 	/// </summary>
 	internal static void CopySymbolEntry(de* traits, void* pTo, void* pFrom)
@@ -1655,16 +1655,16 @@ internal unsafe partial class Module1
 		{
 			return;
 		}
-		bool flag = false;
+		bool copied = false;
 		try
 		{
 			*(int*)pTo = *(int*)pFrom;
 			aap((eb*)((byte*)pTo + 4), (eb*)((byte*)pFrom + 4));
-			flag = true;
+			copied = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!copied)
 			{
 				delete(null, pTo);
 			}
@@ -1695,18 +1695,18 @@ internal unsafe partial class Module1
 		{
 			return;
 		}
-		bool flag = false;
+		bool copied = false;
 		try
 		{
 			*(int*)pTo = *(int*)pFrom;
 			SRepVariant* ptr = (SRepVariant*)((byte*)pTo + 4);
 			*(int*)ptr = 0;
 			acp(ptr, (SRepVariant*)((byte*)pFrom + 4));
-			flag = true;
+			copied = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!copied)
 			{
 				delete(null, pTo);
 			}
@@ -1740,16 +1740,16 @@ internal unsafe partial class Module1
 		{
 			return;
 		}
-		bool flag = false;
+		bool copied = false;
 		try
 		{
 			*(int*)pTo = *(int*)pFrom;
 			aaq((dr*)((byte*)pTo + 4), (dr*)((byte*)pFrom + 4));
-			flag = true;
+			copied = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!copied)
 			{
 				delete(null, pTo);
 			}
