@@ -1543,9 +1543,10 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>
-	/// Table layout: slot 0 is the count, slot 1 the increment, slot 2 the data pointer, slot 3 the
-	/// initial size. GrowTable and DestroyTable depend on these offsets. DestroyTable frees the
-	/// pointer at byte 12 only when the count is non-zero.
+	/// Table layout: slot 0 is the allocated size, slot 1 the increment, slot 2 the element count,
+	/// slot 3 the initial size until storage exists, then the data pointer. GrowTable and
+	/// DestroyTable depend on these offsets. DestroyTable frees the pointer at byte 12 only when the
+	/// allocated size is non-zero.
 	/// </summary>
 	internal static dd* InitTable(dd* table, int m_nSize, int m_nPositiveInc)
 	{
@@ -1880,15 +1881,15 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>
-	/// Grows a table's storage by one step. An empty table (count field at offset 0 is zero) is
+	/// Grows a table's storage by one step. A table without storage (size at offset 0 is zero) is
 	/// allocated with the initial size stored in slot 3 and the increment in slot 1, as written by
 	/// InitTable. Otherwise a positive increment means additive growth, and a zero or negative
 	/// increment means proportional growth.
 	/// </summary>
 	internal static void GrowTable(dr* table)
 	{
-		int count = *(int*)table;
-		if (count == 0)
+		int size = *(int*)table;
+		if (size == 0)
 		{
 			abq(table, *((int*)table + 3), *((int*)table + 1));
 			return;
@@ -1896,27 +1897,27 @@ internal unsafe partial class Module1
 		int increment = *((int*)table + 1);
 		if (increment > 0)
 		{
-			// The increment doubles once the count exceeds eight times the increment, so large
-			// tables take fewer reallocations. Example: count 100 with increment 10 gives 100 >
+			// The increment doubles once the size exceeds eight times the increment, so large
+			// tables take fewer reallocations. Example: size 100 with increment 10 gives 100 >
 			// 80, so the increment becomes 20 and the new size is 120.
-			if (count > increment << 3)
+			if (size > increment << 3)
 			{
 				*((int*)table + 1) = increment << 1;
 			}
-			abp(table, *((int*)table + 1) + count);
+			abp(table, *((int*)table + 1) + size);
 			return;
 		}
 		// Proportional growth reads the increment slot as two 16-bit halves and uses them as
 		// numerator and denominator. MulDiv multiplies before dividing, so the intermediate
 		// product does not overflow 32 bits.
-		int newSize = MulDiv(count, *((short*)table + 2), *((short*)table + 3));
-		// The count is read again after the MulDiv call before it is compared with the new size.
-		count = *(int*)table;
+		int newSize = MulDiv(size, *((short*)table + 2), *((short*)table + 3));
+		// The size is read again after the MulDiv call before it is compared with the new size.
+		size = *(int*)table;
 		// Whatever the ratio gives, the size always grows by at least one. A ratio of 1/1, or a
 		// rounded-down result, would otherwise leave the table unable to take another entry.
-		if (newSize <= count)
+		if (newSize <= size)
 		{
-			newSize = count + 1;
+			newSize = size + 1;
 		}
 		abp(table, newSize);
 	}
