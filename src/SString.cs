@@ -9,15 +9,14 @@ using Microsoft.VisualC;
 internal struct SString
 {
 	[SpecialName]
-	public unsafe static void ado(SString* p0)
+	public unsafe static void Destroy(SString* str)
 	{
-		// Single-pointer helper, forwarded unchanged to Module1.
-		Module1.acj(p0);
+		Module1.acj(str);
 	}
 
 	[SpecialName]
-	public unsafe static void adn(SString* p0, SString* p1)
+	public unsafe static void Copy(SString* str, SString* source)
 	{
-		Module1.abx(p0, p1);
+		Module1.abx(str, source);
 	}
 }

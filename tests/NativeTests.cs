@@ -228,10 +228,10 @@ public unsafe class NativeTests
 		Assert.Equal(6, *((int*)buffer - 2));
 		Assert.Equal(1, *((int*)shared - 1));
 		char* copy;
-		SString.adn((SString*)&copy, (SString*)&buffer);
+		SString.Copy((SString*)&copy, (SString*)&buffer);
 		Assert.True(copy == buffer);
 		Assert.Equal(2, *((int*)buffer - 1));
-		SString.ado((SString*)&copy);
+		SString.Destroy((SString*)&copy);
 		Assert.Equal(1, *((int*)buffer - 1));
 	}
 
