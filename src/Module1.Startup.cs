@@ -39,7 +39,7 @@ internal unsafe partial class Module1
 	/// </summary>
 	static Module1()
 	{
-		m.LanguageSupport languageSupport;
+		ModuleStartup.LanguageSupport languageSupport;
 		CreateLanguageSupport(&languageSupport);
 		try
 		{
@@ -55,7 +55,7 @@ internal unsafe partial class Module1
 	/// Runs the initialization stages in order. Each stage first names itself on the handle, so a
 	/// failure reports the stage it happened in, and its state stays Started.
 	/// </summary>
-	internal static void InitializeModule(m.LanguageSupport* languageSupport)
+	internal static void InitializeModule(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		ResetAppDomainInitialized();
 		ResetExitCallbackRan();
@@ -65,24 +65,24 @@ internal unsafe partial class Module1
 		ResetModuleStartupState();
 		ResetProcessStartupState();
 		// No native vtables need fixing up in this module, so that stage is done at once.
-		vtableStartupState = m.Progress.State.Finished;
+		vtableStartupState = ModuleStartup.Progress.State.Finished;
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load during native initialization.\n");
-		nativeStartupState = m.Progress.State.Started;
+		nativeStartupState = ModuleStartup.Progress.State.Started;
 		if (IsInitializationRequired())
 		{
 			InitializeDefaultAppDomain(languageSupport);
 		}
-		nativeStartupState = m.Progress.State.Finished;
+		nativeStartupState = ModuleStartup.Progress.State.Finished;
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load during process initialization.\n");
-		processStartupState = m.Progress.State.Started;
+		processStartupState = ModuleStartup.Progress.State.Started;
 		_initatexit_m();
 		RegisterProcessExit();
-		processStartupState = m.Progress.State.Finished;
+		processStartupState = ModuleStartup.Progress.State.Finished;
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load during appdomain initialization.\n");
-		moduleStartupState = m.Progress.State.Started;
+		moduleStartupState = ModuleStartup.Progress.State.Started;
 		_initatexit_app_domain();
 		RegisterAppDomainExit();
-		moduleStartupState = m.Progress.State.Finished;
+		moduleStartupState = ModuleStartup.Progress.State.Finished;
 		RegisterUnloadEvents(languageSupport);
 		initialized = true;
 		appDomainInitialized = 1;
@@ -135,7 +135,7 @@ internal unsafe partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockInitialized()
 	{
-		fixed (m.ac* slot = &lockSlot)
+		fixed (ModuleStartup.ac* slot = &lockSlot)
 		{
 			return GetHandleFromSlot(slot) != null;
 		}
@@ -143,7 +143,7 @@ internal unsafe partial class Module1
 
 	internal static void InitializeLock()
 	{
-		fixed (m.ac* slot = &lockSlot)
+		fixed (ModuleStartup.ac* slot = &lockSlot)
 		{
 			IntPtr intPtr = (IntPtr)GCHandle.Alloc(new object());
 			*(int*)slot = (int)intPtr.ToPointer();

@@ -12,28 +12,28 @@ internal unsafe partial class Module1
 	internal static int exitCallbackRan;
 
 	[FixedAddressValueType]
-	internal static m.Progress.State processStartupState;
+	internal static ModuleStartup.Progress.State processStartupState;
 
 	[FixedAddressValueType]
 	internal static bool initialized;
 
 	[FixedAddressValueType]
-	internal static m.Progress.State nativeStartupState;
+	internal static ModuleStartup.Progress.State nativeStartupState;
 
 	[FixedAddressValueType]
 	internal static int appDomainInitialized;
 
 	[FixedAddressValueType]
-	internal static m.Progress.State vtableStartupState;
+	internal static ModuleStartup.Progress.State vtableStartupState;
 
 	[FixedAddressValueType]
-	internal static m.Progress.State moduleStartupState;
+	internal static ModuleStartup.Progress.State moduleStartupState;
 
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
 
 	[FixedAddressValueType]
-	internal static m.ac lockSlot;
+	internal static ModuleStartup.ac lockSlot;
 
 	// The exit lists hold encoded function pointers as void*: Mono cannot load a pointer to a
 	// function pointer type.
@@ -516,32 +516,32 @@ internal unsafe partial class Module1
 
 	internal static void ResetVtableStartupState()
 	{
-		vtableStartupState = m.Progress.State.NotStarted;
+		vtableStartupState = ModuleStartup.Progress.State.NotStarted;
 	}
 
 	internal static void ResetNativeStartupState()
 	{
-		nativeStartupState = m.Progress.State.NotStarted;
+		nativeStartupState = ModuleStartup.Progress.State.NotStarted;
 	}
 
 	internal static void ResetModuleStartupState()
 	{
-		moduleStartupState = m.Progress.State.NotStarted;
+		moduleStartupState = ModuleStartup.Progress.State.NotStarted;
 	}
 
 	internal static void ResetProcessStartupState()
 	{
-		processStartupState = m.Progress.State.NotStarted;
+		processStartupState = ModuleStartup.Progress.State.NotStarted;
 	}
 
-	internal static void InitializeDefaultAppDomain(m.LanguageSupport* languageSupport)
+	internal static void InitializeDefaultAppDomain(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		InitializeProcess();
 	}
 
 	[DebuggerStepThrough]
-	internal static void RegisterUnloadEvents(m.LanguageSupport* languageSupport)
+	internal static void RegisterUnloadEvents(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		SetHandleMessage((q*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
 		SubscribeToUnload(DomainUnload);
@@ -589,7 +589,7 @@ internal unsafe partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal static void CleanupAfterFailedLoad(m.LanguageSupport* languageSupport, Exception innerException)
+	internal static void CleanupAfterFailedLoad(ModuleStartup.LanguageSupport* languageSupport, Exception innerException)
 	{
 		try
 		{
@@ -611,7 +611,7 @@ internal unsafe partial class Module1
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal static void LoadModule(m.LanguageSupport* languageSupport)
+	internal static void LoadModule(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		// The counter increment and the flag are set inside a finally block, so both happen
 		// together even under a thread abort. Cleanup runs only when the increment happened.
@@ -643,13 +643,13 @@ internal unsafe partial class Module1
 		}
 	}
 
-	internal static m.LanguageSupport* CreateLanguageSupport(m.LanguageSupport* languageSupport)
+	internal static ModuleStartup.LanguageSupport* CreateLanguageSupport(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		AllocHandle((q*)languageSupport);
 		return languageSupport;
 	}
 
-	internal static void DestroyLanguageSupport(m.LanguageSupport* languageSupport)
+	internal static void DestroyLanguageSupport(ModuleStartup.LanguageSupport* languageSupport)
 	{
 		FreeHandle((q*)languageSupport);
 	}
@@ -741,7 +741,7 @@ internal unsafe partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal static ValueType GetHandleFromSlot(m.ac* slot)
+	internal static ValueType GetHandleFromSlot(ModuleStartup.ac* slot)
 	{
 		uint handle = *(uint*)slot;
 		// A zero slot yields null rather than an invalid handle.
@@ -751,7 +751,7 @@ internal unsafe partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetModuleHandle()
 	{
-		return typeof(m.ThisModule).Module.ModuleHandle;
+		return typeof(ModuleStartup.ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]

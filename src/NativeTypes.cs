@@ -258,7 +258,7 @@ namespace ATL
 	}
 }
 
-namespace m
+namespace ModuleStartup
 {
 	[StructLayout(LayoutKind.Sequential, Size=4), NativeCppClass]
 	internal struct Progress

@@ -72,7 +72,7 @@ public unsafe class StartupTests
 
 	static void FailedLoad()
 	{
-		m.LanguageSupport languageSupport;
+		ModuleStartup.LanguageSupport languageSupport;
 		Module1.CreateLanguageSupport(&languageSupport);
 		Module1.SetHandleMessage((q*)&languageSupport, "The C++ module failed to load during process initialization.\n");
 		Exception failure = new InvalidOperationException("stage");
@@ -107,7 +107,7 @@ public unsafe class StartupTests
 	public void TheLockSlotIsFilledOnceAndHandleSlotsKeepTheirMessage()
 	{
 		Assert.True(Module1.EnsureInitialized());
-		fixed (m.ac* lockSlot = &Module1.lockSlot)
+		fixed (ModuleStartup.ac* lockSlot = &Module1.lockSlot)
 		{
 			int handle = *(int*)lockSlot;
 			Assert.True(Module1.EnsureInitialized());
@@ -118,6 +118,6 @@ public unsafe class StartupTests
 		Module1.SetHandleMessage(&slot, "stage");
 		Assert.Equal("stage", Module1.GetHandleMessage(&slot));
 		Module1.FreeHandle(&slot);
-		Assert.Null(Module1.GetHandleFromSlot((m.ac*)&slot));
+		Assert.Null(Module1.GetHandleFromSlot((ModuleStartup.ac*)&slot));
 	}
 }
