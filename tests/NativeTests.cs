@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using Xunit;
 
 /// <summary>
-/// The jobs that run on the host's memory, laid out here as the host lays it.
+/// The functions that work on the host's memory, laid out here as the host lays it.
 /// </summary>
 public unsafe class NativeTests
 {
