@@ -7,12 +7,10 @@ class AssemblyResolve
 	public static ResolveEventHandler resolveEventHandler = new ResolveEventHandler( AssemblyResolve_Handler );
 	
 	public static Assembly AssemblyResolve_Handler(Object sender, ResolveEventArgs args) {
-		string dllName = args.Name;
-		int i = 0;
-		dllName = "";
+		string dllName = "";
 		// A name without a comma yields an empty dllName, so the probe targets the folder itself
 		// and fails.
-		i = args.Name.IndexOf(',');
+		int i = args.Name.IndexOf(',');
 		if( i > 0 ) {
 			dllName = args.Name.Substring(0, i);
 			dllName += ".dll";

@@ -1115,7 +1115,6 @@ internal unsafe partial class Module1
 		{
 			return null;
 		}
-		// Receives true when int field 8 is non-zero.
 		layouter.i(*((int*)layout + 8) != 0);
 		ps ps;
 		// An existing stage is reused and cast to ps without a type check. The cast throws if
